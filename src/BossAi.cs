@@ -104,9 +104,8 @@ public class BossAi : MonoBehaviour
     {
         attackRemaining--;
 
-        // Dequeue throws once the queue is empty. Any extra call after the last entry has been
-        // taken would throw inside this coroutine.
-        if(attackRemaining <= 0)
+        // Once the queue is empty, a report ends the fight quietly.
+        if(attackRemaining <= 0 && attackQueue.Count > 0)
         {
             var (methodName, delay) = attackQueue.Dequeue();
 

@@ -1,0 +1,7 @@
+public enum CameraEdge
+{
+    Top,
+    Left,
+    Bottom,
+    Right
+}

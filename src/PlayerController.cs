@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PlayerController : MonoBehaviour
+{
+    public static PlayerController Instance;
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+}

@@ -19,7 +19,6 @@ public class BossScene
     public Camera cam;
     public CameraManager cameraManager;
     public Volume volume;
-    public Tilemap ground;
     public Ahstar ahstar;
     public AudioManager audioManager;
     public PlayerController player;
@@ -48,7 +47,7 @@ public class BossScene
 
         GameObject groundObject = new GameObject("Ground");
         groundObject.transform.position = new Vector3(-0.5f, -0.5f, 0);
-        ground = groundObject.AddComponent<Tilemap>();
+        Tilemap ground = groundObject.AddComponent<Tilemap>();
         Tile tile = new Tile();
         for (int x = -12; x <= 12; x++)
         {

@@ -33,10 +33,16 @@ public class AudioManager : MonoBehaviour
 
         // Pitch varies within plus or minus randomPitch around the base pitch on every play.
         sound.source.pitch = sound.pitch + Random.Range(-sound.randomPitch, sound.randomPitch);
+        // A new play cancels the timer of an earlier timed play, which would otherwise stop this one.
+        if (sound.timer != null)
+        {
+            StopCoroutine(sound.timer);
+        }
+        sound.source.loop = false;
         // A positive duration loops the clip until the time runs out; zero or less plays it once.
         if (overrideDuration > 0)
         {
-            StartCoroutine(PlayRepetitiveSound(sound, overrideDuration));
+            sound.timer = StartCoroutine(PlayRepetitiveSound(sound, overrideDuration));
         }
         else
         {

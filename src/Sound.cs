@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One named sound of AudioManager; source is the AudioSource that AudioManager gives it in Awake.
+/// One named sound of AudioManager; source is the AudioSource that AudioManager gives it in Awake,
+/// and timer the coroutine that stops its latest timed play.
 /// </summary>
 [System.Serializable]
 public class Sound
@@ -13,4 +14,5 @@ public class Sound
     public float randomPitch;
 
     public AudioSource source;
+    public Coroutine timer;
 }

@@ -38,7 +38,6 @@ public class AudioManager : MonoBehaviour
         {
             StopCoroutine(sound.timer);
         }
-        sound.source.loop = false;
         // A positive duration loops the clip until the time runs out; zero or less plays it once.
         if (overrideDuration > 0)
         {
@@ -46,6 +45,7 @@ public class AudioManager : MonoBehaviour
         }
         else
         {
+            sound.source.loop = false;
             sound.source.Play();
         }
     }

@@ -51,7 +51,7 @@ public class BossAi : MonoBehaviour
     /// Each entry is an attack starter and the number of seconds to wait before it runs. The wait
     /// begins once the previous attack's counter reaches zero.
     /// </summary>
-    private Queue<(Action methodName, float delay)> attackQueue;
+    private Queue<(Action attack, float delay)> attackQueue;
     private float attackRemaining;
     public float arcDeg = 120f;
     public float circleRadius = 2f;
@@ -107,7 +107,7 @@ public class BossAi : MonoBehaviour
         // Once the queue is empty, a report ends the fight quietly.
         if(attackRemaining <= 0 && attackQueue.Count > 0)
         {
-            var (methodName, delay) = attackQueue.Dequeue();
+            var (attack, delay) = attackQueue.Dequeue();
 
             yield return new WaitForSeconds(delay);
 
@@ -115,9 +115,9 @@ public class BossAi : MonoBehaviour
             // arrive while the delay is running can push the counter negative, and without this
             // reset those calls would carry over into the next stage.
             attackRemaining = 0;
-            methodName?.Invoke();
+            attack?.Invoke();
             
-            Debug.Log(methodName);
+            Debug.Log(attack);
         }
     }
 

@@ -379,7 +379,7 @@ public class BossAi : MonoBehaviour
         Vector3 camPosition = cam.transform.position;
         camPosition.z = 0f;
 
-        GameObject splitIns = Instantiate(splitPrefab.gameObject, Vector3.zero, Quaternion.identity, splitContainer);
+        GameObject splitIns = Instantiate(splitPrefab, Vector3.zero, Quaternion.identity, splitContainer);
         splitIns.transform.rotation = Quaternion.Euler(0f, 0f, targetRotation);
         // 1500 is the starting distance from the container's centre. Each half then slides a
         // further splitDistance outward using eased time.
@@ -503,7 +503,7 @@ public class BossAi : MonoBehaviour
 
         // Lines spawn 15 units from the camera, only in the upper arc between 22.5 and 157.5
         // degrees.
-        float angleDeg = UnityEngine.Random.Range(22.5f, 157.5f);
+        float angleDeg = Random.Range(22.5f, 157.5f);
         float angleRad = angleDeg * Mathf.Deg2Rad;
 
         Vector2 dir = new Vector2(Mathf.Cos(angleRad), Mathf.Sin(angleRad));

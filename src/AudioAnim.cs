@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// Called by name, for example from an animation event, to play the sound set in soundName.

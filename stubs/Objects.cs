@@ -87,7 +87,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject gameObject => this;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value) => activeSelf = value;
@@ -269,19 +268,5 @@ namespace UnityEngine
     public struct LayerMask
     {
         public int value;
-    }
-}
-
-namespace UnityEngine.UI
-{
-    public class RawImage
-    {
-    }
-}
-
-namespace UnityEngine.Events
-{
-    public class UnityEvent
-    {
     }
 }
